@@ -5,7 +5,7 @@ namespace NewBL {
 	/// Holds one application setup row tied to a plan object; the number is nullable, so callers
 	/// must allow a missing value.
 	/// </summary>
-	public class ApplicationSetup {
+	public class ApplicationSetup : DataModelAbstraction.IApplicationSetupDMA {
 		public ApplicationSetup() {
 		}
 

@@ -3,7 +3,7 @@ namespace NewBL
 	/// <summary>
 	/// Describes one beam of a plan, with flags for whether it has dose and RT image data.
 	/// </summary>
-	public class Beam
+	public class Beam : DataModelAbstraction.IBeamDMA
 	{
 		public Beam()
 		{

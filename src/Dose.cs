@@ -6,7 +6,7 @@ namespace NewBL
 	/// Describes one dose grid; most geometry fields are nullable, so a missing value stays
 	/// distinct from zero.
 	/// </summary>
-	public class Dose
+	public class Dose : DataModelAbstraction.IDoseDMA
 	{
 		public Dose()
 		{ }

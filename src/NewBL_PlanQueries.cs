@@ -57,14 +57,15 @@ namespace NewBL
         }
 
         /// <summary>
-        /// ObjectId input is used as given; any other ID type is converted to a database ID first.
+        /// OriginalId input (stored plan IDs) is used as given; any other ID type is converted to a
+        /// database ID first.
         /// The result is the object IDs of the plans whose ID matches, with duplicates in the input
         /// collapsed by the set and Distinct.
         /// </summary>
         public IEnumerable<long> GetPlanObjectIDs(IEnumerable<long> _planIDs, IdType _id_type, IDataModelAbstraction _data_model)
         {
             HashSet<long> db_plan_ids = new HashSet<long>();
-            if (_id_type == IdType.ObjectId)
+            if (_id_type == IdType.OriginalId)
             {
                 db_plan_ids.UnionWith(_planIDs);
             }
@@ -77,8 +78,8 @@ namespace NewBL
                     db_plan_ids.Add(db_plan_id);
                 }
             }
-            // The join is on plan.ID, so with IdType.ObjectId the given values are matched against
-            // plan IDs, not object IDs.
+            // The join is on plan.ID, so the stored plan IDs are matched and their object IDs
+            // returned.
             return _data_model.Plans.Join(db_plan_ids, plan => plan.ID, plan_id => plan_id, (plan, plan_id) => plan.ObjectID).Distinct();
         }
 

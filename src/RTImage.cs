@@ -5,7 +5,7 @@ namespace NewBL
     /// <summary>
     /// Flat RT image row for listing; nullable fields may be missing in the source.
     /// </summary>
-    public class RTImage
+    public class RTImage : DataModelAbstraction.IRTImageDMA
     {
         public RTImage()
         {

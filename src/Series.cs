@@ -5,7 +5,7 @@ namespace NewBL
     /// <summary>
     /// Flat image series row used by the patient browser.
     /// </summary>
-    public class Series
+    public class Series : DataModelAbstraction.ISeriesDMA
     {
         public Series()
         {

@@ -5,7 +5,7 @@ namespace NewBL
     /// <summary>
     /// Flat structure set row; it has two separate creation times.
     /// </summary>
-    public class StructureSet
+    public class StructureSet : DataModelAbstraction.IStructureSetDMA
     {
         public StructureSet()
         {

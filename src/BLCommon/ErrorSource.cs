@@ -1,0 +1,7 @@
+namespace BLCommon
+{
+    public enum ErrorSource
+    {
+        Database,
+    }
+}

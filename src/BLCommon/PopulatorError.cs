@@ -1,0 +1,7 @@
+namespace BLCommon
+{
+    public enum PopulatorError
+    {
+        NO_DATA_OBJECTS,
+    }
+}

@@ -1,0 +1,7 @@
+namespace DM
+{
+    public interface IDataFactory
+    {
+        IDataModel CreateDataModel(long _id);
+    }
+}
