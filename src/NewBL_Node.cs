@@ -97,6 +97,51 @@ namespace NewBL
             return result;
         }
 
+        /// <summary>
+        /// Unlike GetParentSimple, reads the data model: a plan's parent is its patient, an AllData
+        /// item's parent is the AllData node of its patient. Patient and any other type give null.
+        /// </summary>
+        public async Task<Tuple<long, NodeType>> GetParentAsync(long _node_id, NodeType _node_type)
+        {
+            Tuple<long, NodeType> result = null;
+
+            switch (_node_type)
+            {
+                case NodeType.Plan:
+                    result = await Task.Run(() => GetPlanParent(_node_id));
+                    break;
+
+                case NodeType.AllData:
+                    result = GetAllDataParent(_node_id);
+                    break;
+
+                case NodeType.AllDataDose:
+                    result = await GetAllDataDoseParentAsync(_node_id);
+                    break;
+
+                case NodeType.AllDataPlan:
+                    result = await GetAllDataPlanParentAsync(_node_id);
+                    break;
+
+                case NodeType.AllDataRTImage:
+                    result = await GetAllDataRTImageParentAsync(_node_id);
+                    break;
+
+                case NodeType.AllDataSeries:
+                    result = await GetAllDataSeriesParentAsync(_node_id);
+                    break;
+
+                case NodeType.AllDataStructureSet:
+                    result = await GetAllDataStructureSetParentAsync(_node_id);
+                    break;
+
+                default:
+                    break;
+            }
+
+            return result;
+        }
+
         #endregion
 
         #region Private properties
