@@ -52,6 +52,10 @@ namespace Example
             foreach (Tuple<long, NodeType, long> node in await node_bl.GetChildrenAsync(1, NodeType.Patient))
             {
                 Console.WriteLine("  " + node.Item2 + " " + node.Item1);
+                foreach (Tuple<long, NodeType, long> child in await node_bl.GetChildrenAsync(node.Item1, node.Item2))
+                {
+                    Console.WriteLine("    " + child.Item2 + " " + child.Item1);
+                }
             }
 
             string output = Path.Combine(folder, "export");

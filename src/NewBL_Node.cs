@@ -336,8 +336,8 @@ namespace NewBL
         {
             IEnumerable<Tuple<long, NodeType, long>> result = new List<Tuple<long, NodeType, long>>();
 
-            // Top-level order is: the patient's plans, then the single AllData node, then every
-            // AllData item flattened in after it.
+            // Top-level order is: the patient's plans, then the single AllData node, whose items
+            // are its own children.
             IEnumerable<Plan> plans = await PatientBL.GetPlansAsync(_id, null);
             // The Select and Concat chain is lazy. The plan lists are already fetched, but the
             // tuples are only built when the caller enumerates the result.
@@ -351,11 +351,6 @@ namespace NewBL
                 {
                     new Tuple<long, NodeType, long>(_id, NodeType.AllData, _id)
                 });
-
-            // All data -----
-            IEnumerable<Tuple<long, NodeType, long>> all_data_children = await GetAllDataChildren(_id);
-
-            result = result.Concat(all_data_children);
 
             return result;
         }

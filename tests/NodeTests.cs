@@ -15,10 +15,10 @@ namespace NewBL.Tests
 
             var children = (await node_bl.GetChildrenAsync(1, NodeType.Patient)).ToList();
             Assert.Equal(new[] { Tuple.Create(TestIndex.PlanID, NodeType.Plan, 1L), Tuple.Create(TestIndex.StubPlanID, NodeType.Plan, 1L),
-                                 Tuple.Create(1L, NodeType.AllData, 1L) }, children.Take(3));
-            Assert.Equal((await node_bl.GetChildrenAsync(1, NodeType.AllData)).ToList(), children.Skip(3));
+                                 Tuple.Create(1L, NodeType.AllData, 1L) }, children);
             Assert.Equal(new[] { "21 AllDataDose", "20 AllDataDose", "6 AllDataPlan", "30 AllDataRTImage", "31 AllDataRTImage",
-                                 "100 AllDataSeries", "7 AllDataStructureSet" }, children.Skip(3).Select(child => child.Item1 + " " + child.Item2));
+                                 "100 AllDataSeries", "7 AllDataStructureSet" },
+                (await node_bl.GetChildrenAsync(1, NodeType.AllData)).Select(child => child.Item1 + " " + child.Item2));
             Assert.Empty(await node_bl.GetChildrenAsync(TestIndex.PlanID, NodeType.Plan));
             Assert.Equal(Tuple.Create(1L, NodeType.AllData, 1L), node_bl.GetParentSimple(20, NodeType.AllDataDose, 1));
             Assert.Equal(Tuple.Create(1L, NodeType.Patient), await node_bl.GetParentAsync(TestIndex.PlanID, NodeType.Plan));
