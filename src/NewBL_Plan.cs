@@ -281,9 +281,8 @@ namespace NewBL
 								                                                         (beam_id, beam_with_dose_id) => beam_id);
 
 					    // Full means every beam has a usable dose, e.g. 3 beams and 3 matches
-					    // gives true, 3 and 2 gives false. A plan with no beams gives false. A
-					    // beam that matches more than one dose row is counted more than once, so
-					    // the equality can fail.
+					    // gives true, 3 and 2 gives false. A plan with no beams gives false. The
+					    // beams with dose are distinct, so a beam with several doses counts once.
 					    has_full_dose = plan_beam_ids.Any() ? plan_beam_ids.Count() == beams_with_dose_id.Count() : false;
 				    }
 

@@ -270,12 +270,12 @@ namespace NewBL
         }
 
         /// <summary>
-        /// Returns null when the ID is not a stub and no plan matches it. GetDoses joins on this
-        /// result and so depends on a non-null value.
+        /// Returns an empty query when the ID is not a stub and no plan matches it, so GetDoses
+        /// and the other callers find no dose.
         /// </summary>
         public IQueryable<long> GetDoseObjectIDsForPlan(long _planID, IDataModelAbstraction _data_model)
         {
-            IQueryable<long> dose_ids = null;
+            IQueryable<long> dose_ids = new List<long>().AsQueryable();
             NewBL_PlanID conv = new NewBL_PlanID();
             if (conv.IsStub(_planID))
             {

@@ -65,6 +65,16 @@ namespace NewBL.Tests
         }
 
         [Fact]
+        public void DoseQueriesOfAnUnknownPlanFindNoDose()
+        {
+            var index = TestIndex.Create();
+            var plan_queries = new Layers(index).PlanQueries;
+
+            Assert.False(plan_queries.HasPlanSummationDose(98, index));
+            Assert.Empty(plan_queries.GetBeamsWithUsableDose(98, index));
+        }
+
+        [Fact]
         public async Task ReferencedImagesStateComparesLoadedAndStubImages()
         {
             var index = TestIndex.Create();
