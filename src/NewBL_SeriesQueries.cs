@@ -65,12 +65,12 @@ namespace NewBL
         {
             var ret = CanOpenImageSeriesState.SERIES_NO_IMAGES;
 
-            // GetSeries returns null for an unknown id, and series.ID then throws.
+            // GetSeries returns null for an unknown id, which has no images.
             var series = GetSeries(_seriesID, _data_model);
 
             // Any image for this patient in the series is enough to allow opening; otherwise the
             // state stays SERIES_NO_IMAGES.
-            bool is_image_series = GetSeriesImages(_patient_id, series.ID, _data_model).Any();
+            bool is_image_series = series != null && GetSeriesImages(_patient_id, series.ID, _data_model).Any();
 
             if (is_image_series)
                 ret = CanOpenImageSeriesState.SERIES_TO_OPEN;
