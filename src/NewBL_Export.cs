@@ -67,34 +67,36 @@ namespace NewBL {
 			if(_action != null) {
 				_action.TaskInProgress = true;
 			}
-			Dictionary<long, HashSet<IItemIdentification>> merged_patient_data = new Dictionary<long, HashSet<IItemIdentification>>();
-			// The count includes every item identification, not the number of files found, so
-			// progress can end before or after the last file.
-			int total_objects = this.MergePatientData(_export_items, merged_patient_data);
-			IEnumerable<Tuple<string, IEnumerable<string>>> patient_file_paths = this.GetPatientFilePaths(merged_patient_data);
-			Log.LogManager.GetLogger().Info(string.Format("User action: Exported {0} file{1}", total_objects, total_objects == 1 ? "" : "s"));
+			try {
+				Dictionary<long, HashSet<IItemIdentification>> merged_patient_data = new Dictionary<long, HashSet<IItemIdentification>>();
+				this.MergePatientData(_export_items, merged_patient_data);
+				IEnumerable<Tuple<string, IEnumerable<string>>> patient_file_paths = this.GetPatientFilePaths(merged_patient_data);
+				// Progress advances once per file found, so the count is of files, not of item
+				// identifications.
+				int total_files = patient_file_paths.Sum(patient_item => patient_item.Item2.Count());
+				Log.LogManager.GetLogger().Info(string.Format("User action: Exported {0} file{1}", total_files, total_files == 1 ? "" : "s"));
 
-			if(_action != null) {
-				_action.ProgressMax = total_objects;
-			}
-			IStorageServices storage_services = new WindowsStorageServices();
-			DateTime today = DateTime.Today;
-			// Builds a date stamp such as 20240305 from year, zero-padded month and day.
-			string timestamp = today.Year.ToString() + today.Month.ToString("00") + today.Day.ToString("00");
+				if(_action != null) {
+					_action.ProgressMax = total_files;
+				}
+				IStorageServices storage_services = new WindowsStorageServices();
+				DateTime today = DateTime.Today;
+				// Builds a date stamp such as 20240305 from year, zero-padded month and day.
+				string timestamp = today.Year.ToString() + today.Month.ToString("00") + today.Day.ToString("00");
 
-			// The format leaves {0} for the patient folder and {1} for the file name, e.g.
-			// out\20240305_Smith\a.dcm.
-			string file_path_format = _output_path + "\\" + timestamp + "_{0}\\{1}";
-			string folder_name_decoration_format = "{0}_";
-			bool result = this.ExportPatientData(patient_file_paths, storage_services, file_path_format, folder_name_decoration_format,
-				_name_not_available, _action);
-			// This runs only if no earlier step throws, so an exception leaves ExportInProgress
-			// set.
-			this.EndExport();
-			if(_action != null) {
-				_action.TaskInProgress = false;
+				// The format leaves {0} for the patient folder and {1} for the file name, e.g.
+				// out\20240305_Smith\a.dcm.
+				string file_path_format = _output_path.Replace("{", "{{").Replace("}", "}}") + "\\" + timestamp + "_{0}\\{1}";
+				string folder_name_decoration_format = "{0}_";
+				bool result = this.ExportPatientData(patient_file_paths, storage_services, file_path_format, folder_name_decoration_format,
+					_name_not_available, _action);
+				return result;
+			} finally {
+				this.EndExport();
+				if(_action != null) {
+					_action.TaskInProgress = false;
+				}
 			}
-			return result;
 		}
 
 		private INewBL_Patient PatientBL { get; }
@@ -247,9 +249,9 @@ namespace NewBL {
 				// with that name exists.
 				while(_storage_services.Exists(string.Format(_file_path_format, destination_folder_name, ""))) {
 					if(name_decoration == 1) {
-						// The decoration format becomes "{0}_" followed by the name, so the
-						// counter is put in front of the name, e.g. 02_Smith.
-						base_folder_name = _folder_name_decoration_format + new_folder_name;
+						// The decoration format becomes "{0}_" followed by the name, with its braces
+						// escaped, so the counter is put in front of the name, e.g. 02_Smith.
+						base_folder_name = _folder_name_decoration_format + new_folder_name.Replace("{", "{{").Replace("}", "}}");
 					}
 					++name_decoration;
 					destination_folder_name = string.Format(base_folder_name, name_decoration.ToString("00"));
@@ -284,8 +286,8 @@ namespace NewBL {
 							continue;
 						}
 						string file_name = _storage_services.GetFileName(source_filepath);
-						// A "{0}" is put before the extension; string.Format later fills it with
-						// the second argument, which here is the full file name.
+						// A "{0}" is put before the extension; the file name is a format argument,
+						// so it stays in the path and Copy fills it to keep the name unique.
 						file_name = _storage_services.GetFileNameWithoutExtension(file_name) + "{0}" +
 							_storage_services.GetExtension(file_name);
 						string destination_filepath = string.Format(_file_path_format, destination_folder_name, file_name);

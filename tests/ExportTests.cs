@@ -22,7 +22,7 @@ namespace NewBL.Tests
         public ExportTests()
         {
             string root = Path.Combine(mFolder, "data") + Path.DirectorySeparatorChar;
-            mOutput = Path.Combine(mFolder, "out");
+            mOutput = Path.Combine(mFolder, "out{1}");
             mIndex = TestIndex.Create(root);
             TestIndex.WriteFiles(mIndex, root);
             mExport = new Layers(mIndex).Export;
@@ -46,7 +46,7 @@ namespace NewBL.Tests
             Assert.Equal(new[] { "1.dcm", "2.dcm", "dose.dcm", "image.dcm", "plan.dcm", "rs.dcm" }, Exported("Doe^John P001"));
             Assert.Equal("12", File.ReadAllText(Path.Combine(Folder("Doe^John P001"), "1.dcm")));
             Assert.Equal(new[] { true, false }, action.TaskInProgressHistory);
-            Assert.Equal(3, action.ProgressMax);
+            Assert.Equal(6, action.ProgressMax);
             Assert.Equal(6, action.ProgressState);
             Assert.Empty(action.StatusInformation);
             Assert.Equal(new[] { "ExportInProgress=True", "ExportInProgress=False" }, changes);
@@ -62,6 +62,10 @@ namespace NewBL.Tests
 
             Assert.Equal(new[] { "dose.dcm", "dose_02.dcm" }, Exported("Doe^John P001"));
             Assert.Equal(new[] { "dose.dcm", "dose_02.dcm" }, Exported("02_Doe^John P001"));
+            ((PatientDMA)mIndex.Patients.First()).PatientFullName = "Doe{John}";
+            Assert.True(mExport.Export(doses, mOutput, "unknown", null));
+            Assert.True(mExport.Export(doses, mOutput, "unknown", null));
+            Assert.Equal(new[] { "dose.dcm", "dose_02.dcm" }, Exported("02_Doe{John} P001"));
         }
 
         [Fact]
