@@ -430,10 +430,11 @@ namespace NewBL
             {
                 // Remove old event subscription to avoid memory leaks
                 mCurrentDataModel.PatientsChanged -= DataModel_PatientAdded;
+                mCurrentDataModel.Dispose();
             }
             // Each call builds a fresh data model and keeps it for the lifetime of this object so
-            // its PatientsChanged event stays subscribed; the previous one is unsubscribed first
-            // so its handler no longer holds this instance.
+            // its PatientsChanged event stays subscribed; the previous one is unsubscribed and
+            // disposed first so its handler no longer holds this instance.
             mCurrentDataModel = GetNewDataModel();
             // A null data model is rejected immediately, because without a model there is no
             // PatientsChanged subscription and PatientAdded would never fire.

@@ -42,8 +42,8 @@ namespace NewBL
         public IQueryable<IPatientDMA> PatientsRange(IDataModelAbstraction _data_model, int _start, int _count)
         {
             // Skip and Take page through the sorted query, so paging is only stable if the sort
-            // order is deterministic. _start counts from zero.
-            return PatientQueries.GetPatients(_data_model, SortRule, FilterWords).Skip(_start).Take(_count);
+            // order is deterministic. _start counts from zero. A null query gives null.
+            return PatientQueries.GetPatients(_data_model, SortRule, FilterWords)?.Skip(_start).Take(_count);
         }
 
 
