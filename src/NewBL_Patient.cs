@@ -242,7 +242,7 @@ namespace NewBL
         /// RT images are listed newest CreationDateTime first. The callback receives the same list
         /// that is returned.
         /// </summary>
-        public async Task<IEnumerable<RTImage>> GetRTImagesAsync(long _patientID, Action<IEnumerable<RTImage>> _add_doses = null)
+        public async Task<IEnumerable<RTImage>> GetRTImagesAsync(long _patientID, Action<IEnumerable<RTImage>> _add_rtimages = null)
         {
             IList<RTImage> rtimages = new List<RTImage>();
             await Task.Run(() =>
@@ -269,8 +269,8 @@ namespace NewBL
             });
             if (rtimages != null)
             {
-                if (_add_doses != null)
-                    _add_doses(rtimages);
+                if (_add_rtimages != null)
+                    _add_rtimages(rtimages);
             }
             return rtimages;
         }
@@ -527,14 +527,14 @@ namespace NewBL
 
         IQueryable<IRTImageDMA> GetRTImagesForPatient(long _patientID, IDataModelAbstraction _data_model)
         {
-            IQueryable<IRTImageDMA> doses = _data_model.RTImages;
+            IQueryable<IRTImageDMA> rtimages = _data_model.RTImages;
             IQueryable<IObjectDMA> patient_objects = GetObjectsForPatient(_patientID, _data_model);
-            IQueryable<IRTImageDMA> doses_for_patient = doses.Join(
+            IQueryable<IRTImageDMA> rtimages_for_patient = rtimages.Join(
                 patient_objects,
-                dose => dose.ObjectID,
+                rtimage => rtimage.ObjectID,
                 obj => obj.ID,
-                (dose, obj) => dose);
-            return doses_for_patient;
+                (rtimage, obj) => rtimage);
+            return rtimages_for_patient;
         }
 
         IQueryable<ISeriesDMA>GetImageSeriesForPatient(long _patientID,  IDataModelAbstraction _data_model)
@@ -559,19 +559,19 @@ namespace NewBL
         {
             IQueryable<IObjectDMA> patient_objects = GetObjectsForPatient(_patientID, _data_model);
 
-            IQueryable<long> obj_ids_for_stubplans_for_patient_2 = _data_model.RTImageStubPlans.Join(
+            IQueryable<long> rtimage_stub_plan_ids = _data_model.RTImageStubPlans.Join(
                 patient_objects,
                 rtimage_plan => rtimage_plan.RTImageID,
                 obj => obj.ID,
                 (rtimage_plan, obj) => rtimage_plan.StubPlanID);
 
-            IQueryable<long> obj_ids_for_stubplans_for_patient_1 = _data_model.DoseStubPlans.Join(
+            IQueryable<long> dose_stub_plan_ids = _data_model.DoseStubPlans.Join(
                 patient_objects,
                 dose_plan => dose_plan.DoseID,
                 obj => obj.ID,
                 (dose_plan, obj) => dose_plan.StubPlanID);
 
-            return obj_ids_for_stubplans_for_patient_2.Concat(obj_ids_for_stubplans_for_patient_1).Distinct();
+            return rtimage_stub_plan_ids.Concat(dose_stub_plan_ids).Distinct();
         }
 
         IQueryable<IPlanDMA> GetPlansForPatient(long _patientID, IDataModelAbstraction _data_model)
