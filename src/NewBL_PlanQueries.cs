@@ -110,10 +110,10 @@ namespace NewBL
             RECORD=11
         }
 
-        private IQueryable<long> GetStubPlanRTImagesObjectIDs(long _plan_object_ID, IdType _id_type, IDataModelAbstraction _data_model)
+        private IQueryable<long> GetStubPlanRTImagesObjectIDs(long _stub_plan_ID, IdType _id_type, IDataModelAbstraction _data_model)
         {
             return (from rtimage_plan in _data_model.RTImageStubPlans
-                    where rtimage_plan.StubPlanID == _plan_object_ID
+                    where rtimage_plan.StubPlanID == _stub_plan_ID
                     select rtimage_plan.RTImageID);
         }
 
@@ -124,9 +124,7 @@ namespace NewBL
         /// </summary>
         public IEnumerable<long> GetObjectIdsOfPlanRelatedObjects(long _planID, IDataModelAbstraction _data_model, IdType _id_type, bool _only_presentable = false)
         {
-            // This value is overwritten on the next line and has no effect.
-            long? plan_object_id = _planID;
-            plan_object_id = GetPlanObjectId(_planID, _id_type, _data_model);
+            long? plan_object_id = GetPlanObjectId(_planID, _id_type, _data_model);
             HashSet<long> identifiers = null;
             if (plan_object_id.HasValue)
             {
@@ -386,12 +384,12 @@ namespace NewBL
 
         internal IQueryable<long> GetUsableDoseObjectIds(IQueryable<long> _dose_object_ids, IDataModelAbstraction _data_model)
         {
-            var doses_of_structure_set = from dose in _data_model.Doses
-                                         join dose_objectId in _dose_object_ids on dose.ObjectID equals dose_objectId
-                                         select dose;
+            var doses_of_objects = from dose in _data_model.Doses
+                                   join dose_objectId in _dose_object_ids on dose.ObjectID equals dose_objectId
+                                   select dose;
             // A dose is usable only with more than one column, more than one row and at least one
             // frame; for example 1×N grids or zero frames are dropped.
-            IQueryable<long> usable_dose_object_ids = from dose in FilterUsableDoses(doses_of_structure_set) select dose.ObjectID;
+            IQueryable<long> usable_dose_object_ids = from dose in FilterUsableDoses(doses_of_objects) select dose.ObjectID;
             return usable_dose_object_ids;
         }
         public IQueryable<IDoseDMA> FilterUsableDoses(IQueryable<IDoseDMA> _doses)
