@@ -35,7 +35,7 @@ namespace NewBL
                         , (rtimage, rtimage_id) => rtimage.ObjectID).Distinct().ToList();
                 }
             });
-            return rtimage_object_ids.ToList();
+            return rtimage_object_ids;
         }
 
         private Func<IDataModelAbstraction> GetNewDataModel { get; }

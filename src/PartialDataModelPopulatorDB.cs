@@ -54,7 +54,7 @@ namespace NewBL
                 // overlapping calls for different plans share the same populator and event.
                 DataModelPopulator.InitializationFinished += DataModelPopulator_InitializationFinished;
 
-                DataModelPopulator.StartPopulateFromDataBase((IAction)null, DatabaseBL, LoadingInformations, object_ids);
+                DataModelPopulator.StartPopulateFromDataBase(null, DatabaseBL, LoadingInformations, object_ids);
             }
         }
 
