@@ -27,7 +27,7 @@ namespace NewBL
                                                              ISeriesDMA _series,
                                                              IDataModelAbstraction _data_model)
         {
-            // The cast to DateTime? makes Max return null on an empty sequence instead of
+            // CreationDateTime is nullable, so Max returns null on an empty sequence instead of
             // throwing.
             return GetSeriesImages(_patient_id, _series.ID, _data_model).Select(image => image.CreationDateTime).Max();
         }
